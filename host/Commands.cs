@@ -26,7 +26,7 @@ public static class Commands
             case "click":
             {
                 Button b = Find<Button>(w.Length > 1 ? w[1] : "", output);
-                if (b != null) { b.onClick.Invoke(); Engine.Run(0.1f); }
+                if (b != null) { b.onClick.Invoke(); Engine.Run(0.35f); }
                 break;
             }
             case "type":
@@ -39,7 +39,7 @@ public static class Commands
             {
                 var target = Visible().FirstOrDefault(g => g.name == (w.Length > 1 ? w[1] : ""));
                 if (target?.GetComponent<Slider>() is Slider s) s.value = F(2);
-                else if (target?.GetComponent<Toggle>() is Toggle t) t.isOn = w[2] == "on" || w[2] == "true" || w[2] == "1";
+                else if (target?.GetComponent<Toggle>() is Toggle t) t.isOn = new[] { "on", "true", "1" }.Contains(w[2].ToLowerInvariant());
                 else output.WriteLine("no slider or toggle named " + (w.Length > 1 ? w[1] : ""));
                 break;
             }
@@ -109,9 +109,10 @@ public static class Commands
                 else if (g.GetComponent<Button>() != null)
                 {
                     seen[g.name] = seen.TryGetValue(g.name, out int n) ? n + 1 : 1;
-                    s.WriteLine("  button " + g.name + (counts[g.name] > 1 ? "#" + seen[g.name] : ""));
+                    var labels = g.transform.Cast<Transform>().Select(t => t.gameObject).Where(l => shown.Contains(l) && !string.IsNullOrEmpty(l.GetComponent<TMP_Text>()?.text)).Select(l => " \"" + l.GetComponent<TMP_Text>().text + "\"");
+                    s.WriteLine("  button " + g.name + (counts[g.name] > 1 ? "#" + seen[g.name] : "") + string.Concat(labels));
                 }
-                else if (!string.IsNullOrEmpty(text) && g.GetComponent<Text>()?.transform.parent?.GetComponent<InputField>() == null) s.WriteLine("  \"" + text + "\"");
+                else if (!string.IsNullOrEmpty(text) && g.transform.parent?.GetComponent<InputField>() == null && g.transform.parent?.GetComponent<Button>() == null) s.WriteLine("  \"" + text + "\"");
             }
         }
         if (Advertisements.Instance.Banner != null) s.WriteLine("[banner ad: " + Advertisements.Instance.Banner + "]");
@@ -137,9 +138,10 @@ public static class Commands
         if (Constants.socketContainers.Count == 0 || !Constants.socketContainers[0]) return;
         s.WriteLine($"[board] background {Constants.background}, skill {Constants.skillLevel}, pack {Constants.currentPegPack}");
         var covers = GameObject.FindGameObjectsWithTag("SolutionPegCover");
-        var solution = GameObject.FindGameObjectsWithTag("SolutionPeg").OrderBy(g => g.transform.position.x).ToList();
+        var solution = GameObject.FindGameObjectsWithTag("SolutionPeg");
         bool covered = covers.Any(c => c.GetComponentInChildren<Renderer>().material.color.a > 0.01f);
-        s.WriteLine("  solution: " + (covered ? string.Join(" ", covers.Select(_ => "[?]")) : string.Join(" ", solution.Select(PegName))));
+        s.WriteLine("  solution: " + string.Join(" ", covers.OrderBy(c => c.transform.position.x).Select(c => covered ? "[?]"
+            : solution.Where(p => Math.Abs(p.transform.position.x - c.transform.position.x) < 0.3f).Select(PegName).FirstOrDefault() ?? "_")));
         var pegs = GameObject.FindGameObjectsWithTag("DroppedPeg").Concat(GameObject.FindGameObjectsWithTag("DeadPeg")).ToList();
         var sockets = GameObject.FindGameObjectsWithTag("Socket").Concat(GameObject.FindGameObjectsWithTag("DeadSocket")).ToList();
         for (int row = Constants.socketContainers.Count - 1; row >= 0; row--)

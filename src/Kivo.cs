@@ -497,9 +497,7 @@ public class Kivo : MonoBehaviour
 
         Vector3 position = new Vector3(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-7f, 7f),-0.3f);
                 
-        // Random.Range with int bounds excludes the upper bound, so only the first two effects are
-        // ever picked.
-        int randFx = UnityEngine.Random.Range(0, 2);
+        int randFx = UnityEngine.Random.Range(0, fx.Length);
         GameObject fireworks = Instantiate(fx[randFx], position, Quaternion.identity);
         fireworks.transform.localPosition = new Vector3(UnityEngine.Random.Range(-4f, 4f), UnityEngine.Random.Range(-7f, 7f), -1f);
     }
@@ -1093,8 +1091,8 @@ public class Kivo : MonoBehaviour
         for (i = 0; i < Constants.NumberOfSockets; i++)
         {
             // Reached only when the first pass found no empty socket with a solution above 0, so
-            // gotPeg is expected to be set for every index the && does not short-circuit past.
-            if (Constants.dropSockets[i].GetComponent<Socket>().gotPeg.type!=Constants.solutionPegs[i] && Constants.solutionPegs[i] > 0)
+            // testing the solution first leaves only sockets whose gotPeg is set.
+            if (Constants.solutionPegs[i] > 0 && Constants.dropSockets[i].GetComponent<Socket>().gotPeg.type!=Constants.solutionPegs[i])
             {
                 print("index incorrect " + i);
                 return Constants.dropSockets[i].GetComponent<Socket>();

@@ -33,6 +33,33 @@ public class Play : IDisposable
 
     public string Look() => Commands.Look();
 
+    public Kivo Kivo => GameObject.Find("Main").GetComponent<Kivo>();
+
+    /// <summary>A new single-player game from the custom menu; pegs first, as the sliders' corrections depend on it.</summary>
+    public string NewGame(int pegs = 5, int sockets = 4, bool duplicates = false, bool empties = false)
+    {
+        Do("click ButtonPlay", $"set ToggleDuplicates {duplicates}", $"set ToggleEmpties {empties}",
+           $"set PegsSlider {pegs}", $"set SocketsSlider {sockets}", $"set ToggleDuplicates {duplicates}", "click ButtonNewGame", "wait 1");
+        return Look();
+    }
+
+    /// <summary>Taps the station peg of each type in turn, filling the sockets from the left.</summary>
+    public void Fill(params int[] types)
+    {
+        foreach (int t in types) Do(Tap(t - 1 - Constants.NumberOfPegs / 2f + 0.5f, Constants.socketsYStart - 1.2f));
+    }
+
+    public static string Tap(float x, float y) => FormattableString.Invariant($"tap {x} {y}");
+    public static string Socket(int i) => Tap(i - Constants.NumberOfSockets / 2f + 0.5f, Constants.socketsYStart + Constants.numberOfGoes);
+
+    /// <summary>Presses the check button and waits for the verdict.</summary>
+    public string Check()
+    {
+        Vector3 p = GameObject.Find("ButtonCheck").transform.position;
+        Do(Tap(p.x, p.y), "wait 2.6");
+        return Look();
+    }
+
     public void Quit() => PlayerPrefs.Save();
 
     public void Dispose() => File.Delete(Prefs);
