@@ -1,6 +1,9 @@
 // Test helper: starts the game through the host's scene and drives it with the host's commands.
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -11,12 +14,17 @@ public class Play : IDisposable
     public readonly string Prefs = Path.Combine(Path.GetTempPath(), "test-prefs-" + Guid.NewGuid() + ".txt");
     public readonly StringWriter Log = new StringWriter();
 
+    /// <summary>Constants' statics as a fresh process has them; a new start puts them back.</summary>
+    static readonly FieldInfo[] statics = typeof(Constants).GetFields(BindingFlags.Static | BindingFlags.Public).Where(f => !f.IsLiteral).ToArray();
+    static readonly object[] initial = statics.Select(f => Copy(f.GetValue(null))).ToArray();
+    static object Copy(object v) => v is Array a ? a.Clone() : v is IList l ? Activator.CreateInstance(v.GetType(), l) : v;
+
     public Play() => Start();
 
     /// <summary>A fresh start of the app on the same prefs file, as after a restart.</summary>
     public void Start()
     {
-        typeof(Constants).TypeInitializer.Invoke(null, null);
+        for (int i = 0; i < statics.Length; i++) statics[i].SetValue(null, Copy(initial[i]));
         Console.SetError(Log);
         PlayerPrefs.Open(Prefs);
         Scene.BuildGame();
