@@ -112,11 +112,13 @@ public static class Commands
                     var labels = g.transform.Cast<Transform>().Select(t => t.gameObject).Where(l => shown.Contains(l) && !string.IsNullOrEmpty(l.GetComponent<TMP_Text>()?.text)).Select(l => " \"" + l.GetComponent<TMP_Text>().text + "\"");
                     s.WriteLine("  button " + g.name + (counts[g.name] > 1 ? "#" + seen[g.name] : "") + string.Concat(labels));
                 }
-                else if (!string.IsNullOrEmpty(text) && g.transform.parent?.GetComponent<InputField>() == null && g.transform.parent?.GetComponent<Button>() == null) s.WriteLine("  \"" + text + "\"");
+                else if (!string.IsNullOrEmpty(text) && g.transform.parent?.GetComponent<InputField>() == null && g.transform.parent?.GetComponent<Button>() == null) s.WriteLine("  \"" + text.TrimEnd('\n').Replace("\n", " / ") + "\"");
             }
         }
         if (Advertisements.Instance.Banner != null) s.WriteLine("[banner ad: " + Advertisements.Instance.Banner + "]");
         Board(s);
+        foreach (GameObject g in GameObject.FindGameObjectsWithTag("NetworkBoard"))
+            s.WriteLine($"[network board {g.name}] view id {g.GetComponent<Photon.Pun.PhotonView>().ViewID}, colour {g.GetComponent<Renderer>().material.color}, at ({Fmt(g.transform.position.x)},{Fmt(g.transform.position.y)})");
         return s.ToString();
     }
 

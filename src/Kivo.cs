@@ -765,23 +765,24 @@ public class Kivo : MonoBehaviour
     }
 
     /// <summary>
-    /// Lists other players from Constants.kPlayers. The two- and three-player cases name the first
-    /// entries. For four or more, every name is joined with ", " and " and " before the last, then
-    /// the trailing ", " is trimmed.
+    /// Lists the other players from Constants.kPlayers, leaving out this winner. One or two are
+    /// named in full. For three or more, every name is joined with ", " and " and " before the
+    /// last, then the trailing ", " is trimmed.
     /// </summary>
     private string ListWhoYouBeat() {
         string playerString = " ";
-        if (Constants.kPlayers.Count == 2)
+        List<KPlayer> beaten = Constants.kPlayers.FindAll(p => p.Name != Constants.myName);
+        if (beaten.Count == 1)
         {
-            playerString = ", beating " + Constants.kPlayers[0].Name;
-        } else if (Constants.kPlayers.Count == 3)
+            playerString = ", beating " + beaten[0].Name;
+        } else if (beaten.Count == 2)
         {
-            playerString = ", beating " + Constants.kPlayers[0].Name + " and " + Constants.kPlayers[1].Name;
+            playerString = ", beating " + beaten[0].Name + " and " + beaten[1].Name;
         }
         else {
            int count=0;
-            foreach (KPlayer player in Constants.kPlayers){             
-                if (count == Constants.kPlayers.Count - 2) {
+            foreach (KPlayer player in beaten){             
+                if (count == beaten.Count - 2) {
                     playerString = playerString + player.Name + " and ";
                     
                 }

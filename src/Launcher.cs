@@ -198,7 +198,7 @@ public class Launcher : MonoBehaviourPunCallbacks, IPunInstantiateMagicCallback
     {
         print("SendMsg");
         print(photonView);
-        byte evCode = 0;
+        byte evCode = 45;
 
         // Payload order is a Vector3 and then four ints; index 2 holds the int 2.
         object[] data = new object[] {new Vector3(10f, 2f, 5f), 1, 2, 5, 10}; // all parameters passed to the script 
@@ -223,12 +223,14 @@ public class Launcher : MonoBehaviourPunCallbacks, IPunInstantiateMagicCallback
     /// </summary>
     public override void OnEnable()
     {
+        base.OnEnable();
         PhotonNetwork.NetworkingClient.EventReceived += OnEvent;
     }
 
     /// <summary>Called when the MonoBehaviour is disabled (or GameObject is set inactive)</summary>
     public override void OnDisable()
     {
+        base.OnDisable();
         PhotonNetwork.NetworkingClient.EventReceived -= OnEvent;
     }
     /// <summary>

@@ -190,7 +190,7 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
         byte evCode = 1;
         object[] content = new object[] { myName };
         print("SendMsgPlayerJoined"+content[0]);
-        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
+        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         SendOptions sendOptions = new SendOptions { Reliability = true };
 
         PhotonNetwork.RaiseEvent(evCode, content, raiseEventOptions, sendOptions);
@@ -235,7 +235,7 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
     {
         byte evCode = 3;
         object[] content = new object[] { Constants.serverName,Constants.AllowDuplicates , Constants.AllowEmpties, Constants.NumberOfPegs, Constants.NumberOfSockets, Constants.skillLevel };
-        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
+        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         SendOptions sendOptions = new SendOptions { Reliability = true };
 
         PhotonNetwork.RaiseEvent(evCode, content, raiseEventOptions, sendOptions);
@@ -245,7 +245,7 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
     {
         byte evCode = 4;
         object[] content = new object[] { playerName,time };
-        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
+        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         SendOptions sendOptions = new SendOptions { Reliability = true };
 
         PhotonNetwork.RaiseEvent(evCode, content, raiseEventOptions, sendOptions);

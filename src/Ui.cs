@@ -85,6 +85,7 @@ public class Ui : MonoBehaviour {
 		Constants.status = 7;
 		if (Constants.gameType == 1) {
 			photonScript.LeaveRoom();
+			Constants.gameType = 0;
 		}
 		DOTween.Restart("HideGameOver");
 		InGameMenu.SetActive(false);

@@ -99,7 +99,7 @@ namespace Photon.Pun
         public static bool UseAlternativeUdpPorts;
         public static string GameVersion;
         public static string NickName;
-        public static LoadBalancingClient NetworkingClient { get; } = new LoadBalancingClient();
+        public static LoadBalancingClient NetworkingClient { get; private set; } = new LoadBalancingClient();
         public static bool IsConnected { get; private set; }
         public static Player LocalPlayer { get; private set; }
         public static Player[] PlayerList => players.OrderBy(p => p.ActorNumber).ToArray();
@@ -140,6 +140,15 @@ namespace Photon.Pun
             if (connection == null) return;
             connection.Close();
             Dropped(DisconnectCause.DisconnectByClientLogic);
+        }
+
+        /// <summary>A new scene load of the engine stand-in starts without a connection or listeners.</summary>
+        internal static void Reset()
+        {
+            connection?.Close();
+            connection = null; writer = null; IsConnected = false; inRoom = false;
+            players.Clear(); LocalPlayer = null; targets.Clear();
+            NetworkingClient = new LoadBalancingClient();
         }
 
         static void Dropped(DisconnectCause cause)

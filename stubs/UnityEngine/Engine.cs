@@ -23,7 +23,7 @@ namespace UnityEngine
         /// <summary>Empties the scene and the game clock; objects made until StartScene wait for their Awake.</summary>
         public static void NewScene()
         {
-            objects.Clear(); toDestroy.Clear(); DG.Tweening.DOTween.active.Clear(); coroutines.Clear(); touching.Clear();
+            objects.Clear(); toDestroy.Clear(); DG.Tweening.DOTween.active.Clear(); Photon.Pun.PhotonNetwork.Reset(); coroutines.Clear(); touching.Clear();
             Time.time = 0; Time.deltaTime = 0;
             loading = true;
             SynchronizationContext.SetSynchronizationContext(context);
@@ -50,10 +50,19 @@ namespace UnityEngine
                 foreach (GameObject g in Hierarchy(c.gameObject)) yield return g;
         }
 
+        /// <summary>The scene file's serializer leaves no public array or list field null: it loads them empty.</summary>
+        static void Deserialize(MonoBehaviour mb)
+        {
+            foreach (FieldInfo f in mb.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+                if (f.GetValue(mb) == null && (f.FieldType.IsArray || f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>)))
+                    f.SetValue(mb, f.FieldType.IsArray ? Array.CreateInstance(f.FieldType.GetElementType(), 0) : Activator.CreateInstance(f.FieldType));
+        }
+
         static void Awaken(GameObject g)
         {
             foreach (MonoBehaviour mb in g.components.OfType<MonoBehaviour>().ToList())
             {
+                if (!mb.awoken) Deserialize(mb);
                 if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
                 if (mb.enabled && mb.gameObject.activeInHierarchy) Call(mb, "OnEnable");
             }
