@@ -185,18 +185,23 @@ public class PlayTests
     }
 
     [Fact]
-    public void BackgroundSoundMusicRulesAndLinks()
+    public void ABackgroundIsTickedShownAndSaved()
     {
         using var play = new Play();
         play.Do("click ButtonShop", "click Background4");
         Assert.Contains("button Background4 \"<sprite=14>\"", play.Look());
+        Assert.DoesNotContain("button Background1 \"", play.Look());
         Assert.Equal(4, PlayerPrefs.GetInt("Background"));
         Assert.Equal("Background4", play.Kivo.Board.transform.Find("Background").GetComponent<SpriteRenderer>().sprite.name);
-        play.Do("click ButtonCloseShop");
+    }
 
+    [Fact]
+    public void SoundAndMusicSwitchesAreAppliedAndSaved()
+    {
+        using var play = new Play();
         play.Do("click ButtonSoundOn", "click ButtonMusicOff");
         Assert.Equal(0, PlayerPrefs.GetInt("SoundOn"));
-        Assert.True(play.Kivo.musicAudioSource.isPlaying);
+        Assert.Contains("SetMusicOn\nmusic plays", play.Log.ToString());
         play.NewGame();
         play.Fill(1);
         Assert.DoesNotContain("sound played", play.Log.ToString());
@@ -204,21 +209,49 @@ public class PlayTests
         play.Start();
         Assert.Contains("button ButtonSoundOff", play.Look());
         Assert.Contains("button ButtonMusicOn", play.Look());
+    }
 
+    [Fact]
+    public void RulesOpenAndClose()
+    {
+        using var play = new Play();
         play.Do("click ButtonRules");
         Assert.Contains("[RulesPanel]", play.Look());
         play.Do("click ButtonCloseRules");
         Assert.DoesNotContain("[RulesPanel]", play.Look());
-
-        var screen = new StringWriter();
-        System.Console.SetOut(screen);
-        play.Do("click ButtonRate", "click ButtonVideoAd");
-        Assert.Contains("[open] https://play.google.com/store/apps/details?id=", screen.ToString());
-        Assert.Equal(2, Regex.Matches(screen.ToString(), "open").Count);
     }
 
     [Fact]
-    public void EndScreensShareTheTimeAndGoBackToTheMenu()
+    public void LinksOpenTheStoreAddress()
+    {
+        using var play = new Play();
+        var screen = new StringWriter();
+        System.Console.SetOut(screen);
+        play.Do("click ButtonRate", "click ButtonVideoAd");
+        Assert.Equal(2, Regex.Matches(screen.ToString(), @"\[open\] https://play.google.com/store/apps/details\?id=").Count);
+    }
+
+    [Fact]
+    public void EndScreensLeadBackToTheMainMenu()
+    {
+        using var play = new Play();
+        play.NewGame();
+        play.Do("click PauseButton", "click ButtonQuit", "click ButtonShareResult", "click UITapToContinue");
+        Assert.Contains("[GameOverPanel]", play.Look());
+        play.Do("click ButtonCloseGameOver");
+        Assert.DoesNotContain("[GameOverPanel]", play.Look());
+        play.Do("click ButtonShareResult", "click UITapToContinue", "click ButtonReviewHints");
+        Assert.DoesNotContain("[GameOverPanel]", play.Look());
+        Assert.Equal(5, Constants.status);
+        play.Do("click PauseButton");
+        string menu = play.Look();
+        Assert.Contains("[MainMenuPanel]", menu);
+        Assert.Contains("station: \n", menu);
+        Assert.Contains("solution: \n", menu);
+    }
+
+    [Fact]
+    public void SharingSavesAScreenshotAndTheTime()
     {
         using var play = new Play();
         play.NewGame();
@@ -230,16 +263,7 @@ public class PlayTests
         Assert.Contains("Cracked the code in 1 minutes and 5 seconds", screen.ToString());
         string file = Regex.Match(screen.ToString(), @"file: (\S+)").Groups[1].Value;
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, File.ReadAllBytes(file).Take(4));
-
-        play.Do("click UITapToContinue");
-        Assert.Contains("[GameOverPanel]", play.Look());
-        play.Do("click ButtonReviewHints");
-        Assert.DoesNotContain("[GameOverPanel]", play.Look());
-        play.Do("click PauseButton");
-        string menu = play.Look();
-        Assert.Contains("[MainMenuPanel]", menu);
-        Assert.Contains("station: \n", menu);
-        Assert.Contains("solution: \n", menu);
+        Assert.Contains("[UITapToContinue]", play.Look());
     }
 
     [Fact]
@@ -249,7 +273,7 @@ public class PlayTests
         play.Do("click ButtonMultiplayer", "click ButtonConnect");
         Transform overlay = GameObject.Find("UIConnecting").transform;
         float Fill(string n) => overlay.Find(n).GetComponent<UnityEngine.UI.Image>().fillAmount;
-        float Angle(string n) => overlay.Find(n).rotation.zAngle;
+        float Angle(string n) => overlay.Find(n).rotation.z;
         float bar = Fill("LoadingBar"), colourful = Fill("LoadingColorful");
         float spin = Angle("SimpleLoading"), rotate = Angle("RotateToTate"), step = Angle("SimpleRotate");
         play.Do("wait 0.3");

@@ -13,12 +13,12 @@ public class StartTests
         Assert.Contains("\"Clues: 10\"", menu);
         Assert.Contains("\"1.0.8.0\"", menu);
 
-        UnityEngine.PlayerPrefs.SetInt("Wins", 3);
-        UnityEngine.PlayerPrefs.SetInt("Clues", 7);
+        play.NewGame();
+        play.Do("click ButtonClue", "wait 1", "click PauseButton", "click ButtonQuit");
         play.Quit();
         play.Start();
         menu = play.Look();
-        Assert.Contains("\"Wins: 3\"", menu);
-        Assert.Contains("\"Clues: 7\"", menu);
+        Assert.Contains("\"Losses: 1\"", menu);
+        Assert.Contains("\"Clues: 9\"", menu);
     }
 }

@@ -18,8 +18,7 @@ namespace ExitGames.Client.Photon
     {
         public byte Code;
         public object CustomData;
-        public int Sender;
-        public override string ToString() => $"Event {Code} from {Sender}";
+        public override string ToString() => $"Event {Code}";
     }
     public struct SendOptions { public bool Reliability; }
     public class Hashtable : Dictionary<object, object> { }
@@ -238,7 +237,7 @@ namespace Photon.Pun
                     masterActor = (int)m["master"];
                     break;
                 case "event":
-                    NetworkingClient.Raise(new EventData { Code = (byte)(int)m["code"], CustomData = Codec.Decode(m["data"]), Sender = (int)m["sender"] });
+                    NetworkingClient.Raise(new EventData { Code = (byte)(int)m["code"], CustomData = Codec.Decode(m["data"]) });
                     break;
                 case "instantiate":
                     Vector3 pos = (Vector3)Codec.Decode(m["pos"]);

@@ -24,22 +24,20 @@ namespace UnityEngine
 
     public static class Input
     {
-        static bool held, wasHeld, keyHeld;
-        static string key;
+        static bool held, wasHeld;
         public static Vector3 mousePosition { get; private set; }
         /// <summary>The host's touch: where the pointer is, in pixels, and whether it is pressed.</summary>
         public static void SetMouse(float x, float y, bool pressed) { mousePosition = new Vector3(x, y, 0); held = pressed; }
-        public static void SetKey(string name) { key = name; keyHeld = true; }
-        static bool down, up, keyDown;
+        static bool down, up;
         internal static void NextFrame()
         {
             down = held && !wasHeld; up = !held && wasHeld; wasHeld = held;
-            keyDown = keyHeld; keyHeld = false;
         }
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
         public static bool GetMouseButton(int button) => button == 0 && held;
-        public static bool GetKeyDown(string name) => keyDown && key == name;
+        /// <summary>The device has no keyboard.</summary>
+        public static bool GetKeyDown(string name) => false;
     }
 
     /// <summary>An orthographic camera looking along +z.</summary>
@@ -75,7 +73,7 @@ namespace UnityEngine
             foreach (Collider c in Engine.LiveColliders())
             {
                 float? d = c.Hit(ray);
-                if (d.HasValue && d.Value < best) { best = d.Value; hit = new RaycastHit { collider = c, distance = d.Value }; }
+                if (d.HasValue && d.Value < best) { best = d.Value; hit = new RaycastHit { collider = c }; }
             }
             return hit.collider != null;
         }
@@ -84,9 +82,7 @@ namespace UnityEngine
     public abstract class Collider : Component
     {
         public bool isTrigger;
-        public bool enabled = true;
-        public Vector3 center;
-        internal Vector3 WorldCenter => transform.TransformPoint(center);
+        internal Vector3 WorldCenter => transform.position;
         internal abstract Vector3 HalfSize { get; }
         internal float? Hit(Ray ray)
         {
@@ -139,7 +135,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public Material sharedMaterial = new Material();
+        Material sharedMaterial = new Material();
         bool ownCopy;
         /// <summary>The renderer's own copy of its material, made on first use.</summary>
         public Material material
@@ -223,16 +219,14 @@ namespace UnityEngine
     {
         readonly Dictionary<string, bool> flags = new Dictionary<string, bool>();
         public void SetBool(string name, bool value) => flags[name] = value;
-        public bool GetBool(string name) => flags.TryGetValue(name, out bool v) && v;
         internal override void OnCloned(Component original) => typeof(Animator).GetField("flags", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(this, new Dictionary<string, bool>());
     }
 
     public class AudioClip : Object { }
     public class AudioSource : Behaviour
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; Debug.Log("music plays"); }
-        public void Pause() { isPlaying = false; Debug.Log("music paused"); }
+        public void Play() => Debug.Log("music plays");
+        public void Pause() => Debug.Log("music paused");
     }
 
     public class Canvas : Behaviour { }
@@ -271,7 +265,7 @@ namespace UnityEngine
     public static class Resources
     {
         static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
-        public static string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly string folder = Path.Combine(AppContext.BaseDirectory, "Resources");
         public static void Register(string name, Object asset) => registered[name] = asset;
 
         public static T Load<T>(string name) where T : Object
@@ -312,8 +306,7 @@ namespace UnityEngine
     /// <summary>Logs to stderr, never to the screen output.</summary>
     public static class Debug
     {
-        public static bool quiet;
-        public static void Log(object message) { if (!quiet) Console.Error.WriteLine(message); }
+        public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarningFormat(string format, params object[] args) => Log(string.Format(format, args));
         public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }

@@ -107,7 +107,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs an action the game called back into, logging what it throws.</summary>
-        public static void Guard(Action action)
+        internal static void Guard(Action action)
         {
             try { action(); }
             catch (Exception e) { Debug.LogException(e); }
@@ -254,7 +254,7 @@ namespace UnityEngine
 
         // ---- physics ----
         internal static IEnumerable<Collider> LiveColliders() =>
-            objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.enabled);
+            objects.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>());
 
         static void CheckTriggers()
         {

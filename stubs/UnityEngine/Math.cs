@@ -62,9 +62,6 @@ namespace UnityEngine
             Quaternion r = q * new Quaternion(v.x, v.y, v.z, 0) * Inverse(q);
             return new Vector3(r.x, r.y, r.z);
         }
-
-        /// <summary>The angle about z, in degrees from 0 to 360.</summary>
-        public float zAngle => ((MathF.Atan2(2 * (w * z + x * y), 1 - 2 * (y * y + z * z)) * 180f / MathF.PI) + 360f) % 360f;
     }
 
     public struct Color
@@ -98,8 +95,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider;
-        public float distance;
+        internal Collider collider;
         public Transform transform => collider ? collider.transform : null;
     }
 

@@ -76,7 +76,7 @@ namespace UnityEngine
             if (value && activeInHierarchy) Engine.Enabled(this);
         }
 
-        public Component AddComponent(Type t)
+        internal Component AddComponent(Type t)
         {
             var c = (Component)Activator.CreateInstance(t);
             Attach(c);
@@ -85,7 +85,7 @@ namespace UnityEngine
         }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 
-        public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && c);
+        internal Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && c);
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault(c => (c as Component));
         public T GetComponentInChildren<T>()
         {
@@ -153,7 +153,7 @@ namespace UnityEngine
         public Vector3 localPosition { get => localPos; set => localPos = value; }
         public Quaternion localRotation { get => localRot; set => localRot = value; }
         public Vector3 localScale { get => localScl; set => localScl = value; }
-        public Vector3 lossyScale => parentTransform is null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
+        internal Vector3 lossyScale => parentTransform is null ? localScl : Vector3.Scale(parentTransform.lossyScale, localScl);
         public Vector3 position
         {
             get => parentTransform is null ? localPos : parentTransform.TransformPoint(localPos);
@@ -164,8 +164,8 @@ namespace UnityEngine
             get => parentTransform is null ? localRot : parentTransform.rotation * localRot;
             set => localRot = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
-        public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
-        public Vector3 InverseTransformPoint(Vector3 w)
+        internal Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+        internal Vector3 InverseTransformPoint(Vector3 w)
         {
             Vector3 s = lossyScale, p = Quaternion.Inverse(rotation) * (w - position);
             float Div(float a, float b) => b == 0 ? 0 : a / b;
