@@ -308,7 +308,7 @@ namespace UnityEngine
     {
         public static void Log(object message) => Console.Error.WriteLine(message);
         public static void LogWarningFormat(string format, params object[] args) => Log(string.Format(format, args));
-        public static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
+        internal static void LogException(Exception e) => Console.Error.WriteLine("Exception: " + e);
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
     }
 }

@@ -65,7 +65,7 @@ namespace UnityEngine
         internal void Attach(Component c) { c.gameObject = this; components.Add(c); }
 
         public bool activeSelf => selfActive;
-        public bool activeInHierarchy => selfActive && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
+        internal bool activeInHierarchy => selfActive && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
