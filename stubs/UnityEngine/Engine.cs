@@ -236,19 +236,16 @@ namespace UnityEngine
             foreach (var d in toDestroy.Where(d => d.at <= Time.time).ToList()) { toDestroy.Remove(d); DestroyNow(d.obj); }
         }
 
-        /// <summary>Runs frames of 1/60 s for the given game time, sleeping to keep to real time when asked.</summary>
-        public static void Run(float seconds, bool realTime = true)
+        /// <summary>Runs frames of 1/60 s for the given game time, sleeping to keep to real time.</summary>
+        public static void Run(float seconds)
         {
             const float dt = 1f / 60f;
             var clock = System.Diagnostics.Stopwatch.StartNew();
             for (int frame = 1; frame * dt <= seconds + 1e-4f; frame++)
             {
                 Step(dt);
-                if (realTime)
-                {
-                    int ahead = (int)(frame * dt * 1000 - clock.ElapsedMilliseconds);
-                    if (ahead > 0) Thread.Sleep(ahead);
-                }
+                int ahead = (int)(frame * dt * 1000 - clock.ElapsedMilliseconds);
+                if (ahead > 0) Thread.Sleep(ahead);
             }
         }
 
