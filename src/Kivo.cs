@@ -426,8 +426,8 @@ public class Kivo : MonoBehaviour
         Constants.numberOfGoes = 0;
         PegPrefab.GetComponent<Peg>().RemoveSolutionPegs();
         // In single-player the solution and its covered pegs are made locally. In head-to-head
-        // only the server creates the solution and sends it; clients get theirs over Photon and
-        // build the pegs through CreateSolutionPegs.
+        // only the server creates the solution and sends it to every player, itself included; each
+        // gets it over Photon and builds the pegs through CreateSolutionPegs.
         if (Constants.gameType==0)
         {
             PegPrefab.GetComponent<Peg>().CreateSolution(Constants.NumberOfSockets);
@@ -462,6 +462,7 @@ public class Kivo : MonoBehaviour
         NextGuess();
         timer = 0f;
         cluesUsed=0;
+        losingReason="";
         SkillLevel.text = Constants.skillLevel;
         PegScript.SetDropSocketCollider(null);
         print("UniqueID: " + SystemInfo.deviceUniqueIdentifier);

@@ -117,6 +117,7 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
         Debug.Log("OnConnectedToMaster---------------------");
         base.OnConnectedToMaster();
         Constants.networkHost = false;
+        Constants.isServer = false;
         RoomOptions options = new RoomOptions();
         options.IsVisible = false;
         options.PublishUserId = true;
@@ -225,7 +226,7 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
         int[] pegs = Constants.solutionPegs.ToArray();
         object[] content = new object[] { pegs };
         print(content[0]);
-        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.Others };
+        var raiseEventOptions = new RaiseEventOptions { Receivers = ReceiverGroup.All };
         SendOptions sendOptions = new SendOptions { Reliability = true };
 
         PhotonNetwork.RaiseEvent(evCode, content, raiseEventOptions, sendOptions);

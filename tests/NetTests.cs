@@ -95,13 +95,16 @@ public class NetTests
     }
 
     [Fact]
-    public void TheWinnerBeatsEveryOtherPlayer()
+    public void AfterEarlierGamesTheWinnerBeatsEveryOtherPlayerAndTheNextRoomHasItsOwnHost()
     {
         using var net = new Net();
         using var play = new Play();
+        play.NewGame();
+        play.Do("click PauseButton", "click ButtonQuit", "click ButtonMainMenu");
         Join(play, "trio", "alice");
         Assert.True(Net.Until(() => PhotonNetwork.IsMasterClient));
         Remote bob = net.Player(), carol = net.Player();
+        bob.Do("click ButtonPlay", "click ButtonNewGame", "wait 1", "click PauseButton", "click ButtonQuit", "wait 1", "click ButtonMainMenu");
         Join(bob, "trio", "bob");
         bob.WaitFor("Awaiting alice...");
         Join(carol, "trio", "carol");
@@ -114,8 +117,19 @@ public class NetTests
         play.Fill(Constants.solutionPegs.ToArray());
         play.Check();
         Assert.True(Net.Until(() => play.Look().Contains("beating bob and carol!")));
-        Assert.Contains("\"You lost!\"", bob.WaitFor("You lost!"));
+        Assert.Matches(@"solution: [a-z]+ [a-z]+ [a-z]+ [a-z]+\n", play.Look());
+        Assert.Contains("\"You lost!\"", bob.WaitFor("Game Over"));
         Assert.Contains("\"You lost!\"", carol.WaitFor("You lost!"));
+
+        Assert.True(Net.Until(() => play.Look().Contains("button ButtonMainMenu")));
+        play.Do("click ButtonMainMenu");
+        bob.Do("click ButtonMainMenu");
+        Join(bob, "two", "bob");
+        bob.WaitFor("You are now in the two room!");
+        Join(play, "two", "alice");
+        Assert.True(Net.Until(() => play.Look().Contains("\"bob (host) / alice\"")));
+        Assert.Contains("\"Awaiting bob...\"", play.Look());
+        Assert.Contains("button StartMultiplayerGame", bob.WaitFor("button StartMultiplayerGame"));
     }
 
     [Fact]
