@@ -1202,10 +1202,13 @@ public class Kivo : MonoBehaviour
     /// <summary>
     /// Returns status to 2 before deciding, so play resumes for the next guess. In a head-to-head
     /// game (gameType 1) a full match is only sent through Photon; the win is handled when
-    /// PlayerWon comes back.
+    /// PlayerWon comes back. A game that ended during the wait, as when another player wins,
+    /// stays ended.
     /// </summary>
     IEnumerator OverallVerdict(int corrects) {
         yield return new WaitForSeconds(2f);
+        if (Constants.status != Constants.checkingSolution)
+            yield break;
         Constants.status = 2;
         if (corrects == Constants.NumberOfSockets)
         {

@@ -70,12 +70,16 @@ public class NetTests
         string board = bob.WaitFor("solution: [?] [?] [?]");
         Assert.Contains("skill Classic63", board);
 
+        play.Fill(Enumerable.Reverse(Constants.solutionPegs).ToArray());
+        Vector3 check = GameObject.Find("ButtonCheck").transform.position;
+        play.Do(Play.Tap(check.x, check.y));
         bob.Do("click ButtonClue", "wait 1", "click ButtonClue", "wait 1", "click ButtonClue", "wait 1", "tap 3 -4");
         Assert.Contains("beating alice!", bob.WaitFor("beating", 25));
         Assert.True(Net.Until(() => play.Look().Contains("\"You lost!\""), 10));
         Assert.Equal(1, play.Kivo.GetLosses());
 
         Assert.True(Net.Until(() => play.Look().Contains("button ButtonPlayAgain")));
+        Assert.DoesNotContain("row 2 (current)", play.Look());
         play.Do("click ButtonPlayAgain");
         Assert.Contains("[MultiplayerPanel]", play.Look());
         play.Do("click ButtonConnect");
