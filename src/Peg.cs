@@ -547,6 +547,7 @@ public class Peg : MonoBehaviour
 
     private async void DropPegOnSocket(Peg peg, Socket socketScript, string from)
     {
+        bool fromStation = peg.tag != "DroppedPeg";
         if (peg.tag == "DroppedPeg")
         {
             Socket oldSocketScript = Constants.dropSockets[peg.socketIndex].GetComponent<Socket>();
@@ -572,7 +573,8 @@ public class Peg : MonoBehaviour
         peg.socketIndex = socketScript.index;
         print("DropPegOnSocket " + to + " " + socketScript.position + "-"+socketScript.index + "+" + peg.type+"*"+peg.socketIndex);
         await Task.Delay(TimeSpan.FromSeconds(0.25f));
-        CreatePlayerPeg(peg.type - 1, 0);
+        if (fromStation)
+            CreatePlayerPeg(peg.type - 1, 0);
     }
 
     IEnumerator CreateReplacementPeg(int i, int inMenu)

@@ -56,15 +56,19 @@ public class PlayTests
         Assert.Contains("_@(-0.5,-4.0) blue@(0.5,-4.0) _@(1.5,-4.0)", play.Look());
         play.Do("drag -1.5 -4 0.5 -4");
         Assert.Contains("blue@(-1.5,-4.0) _@(-0.5,-4.0) red@(0.5,-4.0)", play.Look());
+        play.Do("drag -1.5 -4 -0.5 -4");
+        string board = play.Look();
+        Assert.Contains("_@(-1.5,-4.0) blue@(-0.5,-4.0) red@(0.5,-4.0)", board);
+        Assert.Equal(5, Regex.Matches(board.Split("station:")[1].Split('\n')[0], "@").Count);
         play.Do("tap 0.5 -4");
-        Assert.Contains("blue@(-1.5,-4.0) _@(-0.5,-4.0) _@(0.5,-4.0)", play.Look());
+        Assert.Contains("_@(-1.5,-4.0) blue@(-0.5,-4.0) _@(0.5,-4.0)", play.Look());
 
         play.Fill(3, 4, 5);
-        Assert.Contains("blue@(-1.5,-4.0) green@(-0.5,-4.0) magenta@(0.5,-4.0) yellow@(1.5,-4.0)", play.Look());
+        Assert.Contains("green@(-1.5,-4.0) blue@(-0.5,-4.0) magenta@(0.5,-4.0) yellow@(1.5,-4.0)", play.Look());
         play.Do("tap 0 -5.2");
-        string board = play.Look();
+        board = play.Look();
         Assert.Contains("green@(0.0,-5.2)", board);
-        Assert.Contains("blue@(-1.5,-4.0) green@(-0.5,-4.0) magenta@(0.5,-4.0) yellow@(1.5,-4.0)", board);
+        Assert.Contains("green@(-1.5,-4.0) blue@(-0.5,-4.0) magenta@(0.5,-4.0) yellow@(1.5,-4.0)", board);
     }
 
     [Fact]
