@@ -142,6 +142,7 @@ public class Launcher : MonoBehaviourPunCallbacks, IPunInstantiateMagicCallback
     public override void OnCreatedRoom()
     {
         base.OnCreatedRoom();
+        Constants.networkHost = true;
         print("Room cerated - instantiate blue");
 
         float randomX;
@@ -168,10 +169,13 @@ public class Launcher : MonoBehaviourPunCallbacks, IPunInstantiateMagicCallback
     }
 
     /// <summary>
-    /// Also runs on the client that created the room, after OnCreatedRoom.
+    /// Also runs on the client that created the room, after OnCreatedRoom, which has already made
+    /// that client's board.
     /// </summary>
     public override void OnJoinedRoom()
     {
+        if (Constants.networkHost)
+            return;
         game = GameObject.Find("Game(Clone)");
         print(game);
         print("OnJoinedRoom - instantiate red");

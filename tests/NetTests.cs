@@ -146,15 +146,15 @@ public class NetTests
         Engine.Step(1f / 60f);
         var output = new StringWriter();
         Commands.Execute("click ButtonConnect", output);
-        Assert.True(Net.Until(() => GameObject.FindGameObjectsWithTag("NetworkBoard").Length == 2));
+        Assert.True(Net.Until(() => GameObject.FindGameObjectsWithTag("NetworkBoard").Length == 1));
         Assert.Contains("colour RGBA(0.00, 0.00, 1.00, 1.00)", Commands.Look());
-        Assert.Contains("colour RGBA(1.00, 0.00, 0.00, 1.00)", Commands.Look());
 
         Remote other = net.Player("--scene launcher");
         other.Do("click ButtonConnect");
         string seen = other.WaitFor("view id 2001");
-        Assert.Equal(3, Regex.Matches(seen.Substring(seen.LastIndexOf("[UINetwork]")), @"\[network board").Count);
-        Assert.True(Net.Until(() => GameObject.FindGameObjectsWithTag("NetworkBoard").Length == 3));
+        Assert.Equal(2, Regex.Matches(seen.Substring(seen.LastIndexOf("[UINetwork]")), @"\[network board").Count);
+        Assert.Contains("view id 2001, colour RGBA(1.00, 0.00, 0.00, 1.00)", seen);
+        Assert.True(Net.Until(() => GameObject.FindGameObjectsWithTag("NetworkBoard").Length == 2));
 
         Commands.Execute("click ButtonGetGameDetails", output);
         GameObject board = GameObject.Find("Game(Clone)");
