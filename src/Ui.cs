@@ -811,12 +811,13 @@ public class Ui : MonoBehaviour {
 		// room.
 		string roomName = GameObject.Find ("InputRoomName").transform.Find("Input").GetComponent<Text> ().text.ToLower();
 		string myName = GameObject.Find ("InputMyName").transform.Find("Input").GetComponent<Text> ().text.ToLower();
-		// Names shorter than 3 characters stop the connect, yet the connecting overlay turned on
-		// above stays visible.
+		// Names shorter than 3 characters stop the connect and take the connecting overlay down.
 		if (roomName == "" || roomName.Length < 3) {
+			UIConnecting.SetActive(false);
 			return;
 		}
 		if (myName == "" || myName.Length < 3) {
+			UIConnecting.SetActive(false);
 			return;
 		}
 		Constants.roomName = roomName;

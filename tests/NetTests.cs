@@ -21,6 +21,7 @@ public class NetTests
         using var play = new Play();
         Join(play, "fun", "al");
         Assert.False(Net.Until(() => PhotonNetwork.IsConnected, 1));
+        Assert.Null(GameObject.Find("UIConnecting"));
         play.Do("type InputMyName Alice");
         play.Do("click ButtonConnect");
         Assert.True(Net.Until(() => play.Look().Contains("You are now in the fun room!")));

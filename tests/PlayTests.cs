@@ -274,7 +274,7 @@ public class PlayTests
     public void LoadingWidgetsAnimateEachFrame()
     {
         using var play = new Play();
-        play.Do("click ButtonMultiplayer", "click ButtonConnect");
+        play.Do("click ButtonMultiplayer", "type InputRoomName fun", "type InputMyName alice", "click ButtonConnect");
         Transform overlay = GameObject.Find("UIConnecting").transform;
         float Fill(string n) => overlay.Find(n).GetComponent<UnityEngine.UI.Image>().fillAmount;
         float Angle(string n) => overlay.Find(n).rotation.z;
