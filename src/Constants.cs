@@ -119,6 +119,7 @@ public static class Constants
     public static float timeLimitForHead2Head = 600; // 10 mins
     public static int NumberOfGoesAllowed = 10;
     public static int soundOn = 1;
+    public static int musicOn;
     public static List<int> solutionPegs = new List<int>();
     public static List<int> solutionPegsObjects = new List<int>();
     /// <summary>

@@ -55,7 +55,7 @@ internal static class Prefs
         }
         if (PlayerPrefs.HasKey("MusicOn"))
         {
-            Constants.soundOn = PlayerPrefs.GetInt("MusicOn");
+            Constants.musicOn = PlayerPrefs.GetInt("MusicOn");
         }
         else { PlayerPrefs.SetInt("MusicOn", 0); }
 
@@ -82,6 +82,6 @@ internal static class Prefs
 
     public static void SetBackground(int background)
     {
-        PlayerPrefs.SetInt("Background", Constants.background);
+        PlayerPrefs.SetInt("Background", background);
     }
 }
