@@ -96,8 +96,8 @@ public class Socket : MonoBehaviour
         Constants.verdictContainers.Clear();
 
         float xPosVerdict = 3f;
-        float socketsYStart = 0f;
-        float socketsSpacingY = 0f;
+        float socketsYStart = Constants.socketsYStart;
+        float socketsSpacingY = Constants.socketsSpacingY;
         for (int i = 0; i < Constants.NumberOfGoesAllowed; i++)
         {
             CreateEachSocketsVerdictsContainer(socketsYStart, socketsSpacingY, xPosVerdict, i);
