@@ -66,13 +66,6 @@ public static class Constants
     public const int checkingSolution = 9;
     public const int givingClue = 10;
     public static int status;
-    /// <summary>
-    /// Named states for status; READY is live play, the same value as playing.
-    /// </summary>
-    public static class GameStates
-    {
-        public const int READY = playing;
-    }
     public static Vector3 pegDragStartingPosition;
     public const string pegPackFreeStandard = "packfreestandard";
     public const string pegPackFreeNumbers1 = "packfreenumbers1";

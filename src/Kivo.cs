@@ -482,7 +482,7 @@ public class Kivo : MonoBehaviour
                 Constants.countdownToInterstitialAd = 0;
             }
         }
-        Constants.status = 2;
+        Constants.status = Constants.playing;
     }
 
     public void CreateSolutionPegs() {
@@ -579,7 +579,7 @@ public class Kivo : MonoBehaviour
     public void QuitLevel()
     {
         print("Quit level");
-        Constants.status = 0;
+        Constants.status = Constants.menuOpen;
         SetPlayerLost(Constants.myName);
         winningPlayer = "";
         losingReason = "quit";
@@ -588,7 +588,7 @@ public class Kivo : MonoBehaviour
 
     private void TimeHasRunOut() {
         print("TimeHasRunOut");
-        Constants.status = 0;
+        Constants.status = Constants.menuOpen;
         SetPlayerLost(Constants.myName);
         winningPlayer = "";
         losingReason = "time";
@@ -597,7 +597,7 @@ public class Kivo : MonoBehaviour
 
     private void RunOutOfGoes(){
         print("RunOutOfGoes");
-        Constants.status = 0;
+        Constants.status = Constants.menuOpen;
         losingReason = "goes";
         winningPlayer = "";
         SetPlayerLost(Constants.myName);
@@ -608,7 +608,7 @@ public class Kivo : MonoBehaviour
     private void SomeOneElseWon()
     {
          print("SomeOneElseWon");
-         Constants.status = 0;
+         Constants.status = Constants.menuOpen;
          GameOver();
               
     }   
@@ -616,7 +616,7 @@ public class Kivo : MonoBehaviour
 
     private void ImOut() {
         print("Im Out - when does this happen");
-        Constants.status = 0;
+        Constants.status = Constants.menuOpen;
         SetPlayerLost(Constants.myName);
         GameOver();
     }
@@ -664,9 +664,9 @@ public class Kivo : MonoBehaviour
         // game logic
     IEnumerator EndGameSequence(string result)
     {        
-        // Status 0 stops Update from taking input, advancing the timer or animating covers while
+        // menuOpen stops Update from taking input, advancing the timer or animating covers while
         // the end sequence runs.
-        Constants.status = 0;      
+        Constants.status = Constants.menuOpen;      
         ButtonCheck.SetActive(false);
         ShowSolutionPegs();
 
@@ -718,7 +718,7 @@ public class Kivo : MonoBehaviour
             yield return new WaitForSeconds(2);
 
         
-        Constants.status = 0;
+        Constants.status = Constants.menuOpen;
         uiScript.OpenPlayAgain();
     }
 
@@ -829,18 +829,18 @@ public class Kivo : MonoBehaviour
 
     public void ReviewHints() {
         UITapToContinue.SetActive(false);
-        Constants.status = 5;
+        Constants.status = Constants.reviewingHints;
         
 }
 
     /// <summary>
-    /// The timer only runs while status is 2, so checking, clue and end-of-game states pause it. In
+    /// The timer only runs while status is playing, so checking, clue and end-of-game states pause it. In
     /// head-to-head play the limit is checked before adding this frame's time.
     /// </summary>
     private void UpdateTimer()
     {
         //update unity timer object
-        if (Constants.status == 2)
+        if (Constants.status == Constants.playing)
         {  
             if (Constants.gameType == 1 && timer >= Constants.timeLimitForHead2Head){
                 // TimeHasRunOut sets status to 0, which stops further updates, but this frame
@@ -867,7 +867,7 @@ public class Kivo : MonoBehaviour
     /// </summary>
     void Update()
     {
-        if (Constants.status == 2)
+        if (Constants.status == Constants.playing)
         {
             UpdateTimer();
             
@@ -943,7 +943,7 @@ public class Kivo : MonoBehaviour
             }
          
         }
-        if (Constants.status == 2)
+        if (Constants.status == Constants.playing)
         {
             AnimateButtonCheck();
             AnimatePegCovers();
@@ -1036,18 +1036,18 @@ public class Kivo : MonoBehaviour
     }
 
     /// <summary>
-    /// Clues are only given during live play (status 2). Status 10 blocks input and the timer until
+    /// Clues are only given while status is playing. givingClue blocks input and the timer until
     /// CreateCluePeg restores it.
     /// </summary>
     public void GiveClue() {
-        if (Constants.status == 2) {
+        if (Constants.status == Constants.playing) {
             
    
             print("give clue");
             Socket socket = FindUnusedSocket();
             if (socket)
             {
-                Constants.status = 10;
+                Constants.status = Constants.givingClue;
                 int pegtype = Constants.solutionPegs[socket.index];
                 print(pegtype + " " + Constants.PegColourNames[pegtype] + "-" + socket.index);
                 if (Constants.dropSockets[socket.index].GetComponent<Socket>().gotPeg)
@@ -1126,7 +1126,7 @@ public class Kivo : MonoBehaviour
             }
             return false;
         }
-        Constants.status = 9;
+        Constants.status = Constants.checkingSolution;
         print("CheckSolution");    
         PlaySoundEffect(check,checkNative);
         MoveButtonCheckOffScreen();        
@@ -1200,7 +1200,7 @@ public class Kivo : MonoBehaviour
     }
 
     /// <summary>
-    /// Returns status to 2 before deciding, so play resumes for the next guess. In a head-to-head
+    /// Returns status to playing before deciding, so play resumes for the next guess. In a head-to-head
     /// game (gameType 1) a full match is only sent through Photon; the win is handled when
     /// PlayerWon comes back. A game that ended during the wait, as when another player wins,
     /// stays ended.
@@ -1209,7 +1209,7 @@ public class Kivo : MonoBehaviour
         yield return new WaitForSeconds(2f);
         if (Constants.status != Constants.checkingSolution)
             yield break;
-        Constants.status = 2;
+        Constants.status = Constants.playing;
         if (corrects == Constants.NumberOfSockets)
         {
             if (Constants.gameType == 1)

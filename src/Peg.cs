@@ -96,7 +96,7 @@ public class Peg : MonoBehaviour
         p.socketIndex = socket.index;
         p.gameObject.layer = Constants.DroppedPegLayer;
         Constants.dropSockets[socket.index] = socket.gameObject;
-        Constants.status = Constants.GameStates.READY;
+        Constants.status = Constants.playing;
     }
 
     Vector3 FindPositionOfPlayerPegInStation(int type)
@@ -401,7 +401,7 @@ public class Peg : MonoBehaviour
     }
     void OnTriggerEnter(Collider other)
     {
-        if (Constants.status == Constants.GameStates.READY && gameObject == Constants.pegBeingDragged && other.gameObject.layer == Constants.PegSocketColliderLayer)
+        if (Constants.status == Constants.playing && gameObject == Constants.pegBeingDragged && other.gameObject.layer == Constants.PegSocketColliderLayer)
         {
             print("OnTriggerEnter " + Constants.pegBeingDraggedTime);
             print (Constants.pegBeingDraggedTime + "   " + Constants.TouchToDragTime + " " + (Constants.pegBeingDraggedTime >= Constants.TouchToDragTime));
@@ -423,7 +423,7 @@ public class Peg : MonoBehaviour
 
     void OnTriggerExit(Collider other)
     {
-        if (Constants.status == Constants.GameStates.READY && gameObject == Constants.pegBeingDragged)
+        if (Constants.status == Constants.playing && gameObject == Constants.pegBeingDragged)
         {
             print("exit");
 

@@ -80,9 +80,9 @@ public class Ui : MonoBehaviour {
 	public void OpenMainMenu() {
 		unityAdsScript.ShowBannerAdBottom ();//always shows banner ad at bottom when in main menu
 		UIAdsBanner.SetActive(false);//hide online ads banner
-		// Status 7 marks the main menu; leaving a room only applies to multiplayer games, gameType
+		// mainMenuOpen marks the main menu; leaving a room only applies to multiplayer games, gameType
 		// 1.
-		Constants.status = 7;
+		Constants.status = Constants.mainMenuOpen;
 		if (Constants.gameType == 1) {
 			photonScript.LeaveRoom();
 			Constants.gameType = 0;
@@ -122,20 +122,20 @@ public class Ui : MonoBehaviour {
 	}
 
 	public void OpenPause() {
-		// Status 5 sends back-press straight to the main menu; pause only opens from status 2,
-		// which it moves to 8.
-		if (Constants.status == 5) { //backpressed while sidescreen completez
+		// reviewingHints sends back-press straight to the main menu; pause only opens from playing,
+		// which it moves to paused.
+		if (Constants.status == Constants.reviewingHints) { //backpressed while sidescreen completez
 			OpenMainMenu();
 			return;
 		}
-		if (Constants.status == 2) {
-			Constants.status = 8;
+		if (Constants.status == Constants.playing) {
+			Constants.status = Constants.paused;
 			DOTween.Restart("ShowPause");
 			print("Show");
 		}
 	}
 	public void ClosePause() {
-		Constants.status = 2;
+		Constants.status = Constants.playing;
 		print("ClosePause");
 		DOTween.Restart("HidePause");
 	}
@@ -173,7 +173,7 @@ public class Ui : MonoBehaviour {
 		UIResult.SetActive(false);
 		UIShareTime.SetActive(false);
 		//or if solo go back to 'new game completed' screen
-		Constants.status = 0;
+		Constants.status = Constants.menuOpen;
 		// Solo games return to the game over screen; multiplayer goes to the main menu.
 		if (Constants.gameType == 0) {
 			OpenGameOver ();
@@ -458,11 +458,11 @@ public class Ui : MonoBehaviour {
 		}
 	}
 	public void OpenClueMenu() { //open indiv peg-clue
-		// The clue menu only opens from status 2 and also moves it to 8, so pause and clue menus
+		// The clue menu only opens from playing and also moves it to paused, so pause and clue menus
 		// can't both be opened.
-		if (Constants.status == 2) {
+		if (Constants.status == Constants.playing) {
 			print("OpenClueMenu");
-            Constants.status = 8;
+            Constants.status = Constants.paused;
 			RetrieveAndDisplayCluesInPanel();
 			DOTween.Restart("ShowClueMenu");
 			print("ShowClue");
@@ -478,7 +478,7 @@ public class Ui : MonoBehaviour {
 		this.UIYouHaveClues.text =this.UIYouHaveClues.text+ " left";
 	}
 	public void CloseClueMenu() {
-		Constants.status = 2;
+		Constants.status = Constants.playing;
 		print("CloseClue");
 		DOTween.Restart("HideClueMenu");
 	}
