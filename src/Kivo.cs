@@ -325,12 +325,12 @@ public class Kivo : MonoBehaviour
     {
         print("Start---------------");
         Constants.countdownToInterstitialAd=0;
-        Constants.NumberOfSockets = 4;
+        Constants.NumberOfSockets = Constants.defaultNumberOfSockets;
         socketsWidth = Screen.width * 0.8f;
 
         socketWidth = socketsWidth / Constants.NumberOfSockets;
 
-        Constants.NumberOfPegs = 5;
+        Constants.NumberOfPegs = Constants.defaultNumberOfPegs;
         PegScript.SetDropSocketCollider(null);
         Constants.gameType = 0;
         

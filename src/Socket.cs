@@ -27,11 +27,11 @@ public class Socket : MonoBehaviour
         PegSolution = GameObject.Find("PegSolution");
         if (Constants.NoAds || Constants.testSwitchAllAdsOff)
         {
-            PegSolution.transform.position = new Vector3(0f, 6.4f, 0f);
+            PegSolution.transform.position = new Vector3(0f, Constants.solutionPegsYNoAds, 0f);
         }
         else
         {
-            PegSolution.transform.position = new Vector3(0f, 5.66f, 0f);
+            PegSolution.transform.position = new Vector3(0f, Constants.solutionPegsYAds, 0f);
         }
         float offsetX = (float)numberOfSockets / 2 - 0.5f;
         for (int i = 0; i < numberOfSockets; i++)
@@ -95,7 +95,7 @@ public class Socket : MonoBehaviour
         Constants.socketContainers.Clear();
         Constants.verdictContainers.Clear();
 
-        float xPosVerdict = 3f;
+        float xPosVerdict = Constants.VerdictsX;
         float socketsYStart = Constants.socketsYStart;
         float socketsSpacingY = Constants.socketsSpacingY;
         for (int i = 0; i < Constants.NumberOfGoesAllowed; i++)
@@ -127,7 +127,7 @@ public class Socket : MonoBehaviour
         float adjustxPosVerdict=xPosVerdict;
         if (Constants.NumberOfSockets > 5)
         {
-            adjustxPosVerdict = 3.4f;
+            adjustxPosVerdict = Constants.VerdictsFarX;
         }
         Vector3 verdictPos = new Vector3(adjustxPosVerdict, socketsPosY, 0.45f);
         GameObject verdictGo = Instantiate(VerdictsPrefab, verdictPos, Quaternion.identity);

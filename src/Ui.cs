@@ -112,7 +112,7 @@ public class Ui : MonoBehaviour {
 
 	private void DisplayVersion() {
 		// The last version digit shows 1 with ads removed and 0 with ads on.
-		UIVersion.text = "1.0.8."+(Constants.NoAds?1:0);
+		UIVersion.text = Constants.Version+"."+(Constants.NoAds?1:0);
 	}
 		
 	IEnumerator StopMainMenuFadeIn()
@@ -758,9 +758,9 @@ public class Ui : MonoBehaviour {
 	}
 	public void ChangeBackground(int background) {
 		Constants.background = background;
-		// Both pickers must hold at least 10 children; all ticks are cleared first so only the
+		// Both pickers must hold at least backgroundsQty children; all ticks are cleared first so only the
 		// chosen background shows one.
-		for (int i=0;i<10;i++) {
+		for (int i=0;i<Constants.backgroundsQty;i++) {
 			BackgroundPickerItems.transform.GetChild(i).GetComponentInChildren<TextMeshProUGUI>().text = "";
 			BackgroundPickerItems2.transform.GetChild(i).GetComponentInChildren<TextMeshProUGUI>().text = "";
 		}
