@@ -356,9 +356,9 @@ public class Kivo : MonoBehaviour
         print(Screen.safeArea);
         print(Screen.safeArea.height);
         Constants.deviceOffsetX = 0;
-        float gameAspectRatio = (float)Screen.width / (float)Screen.height;
-        float gameAspectRatioReverse = (float)Screen.height / (float)Screen.width;
-        print(Screen.width + " " + Screen.height + " " + (float)Screen.width / (float)Screen.height);
+        float gameAspectRatio = (float)Screen.width / Screen.height;
+        float gameAspectRatioReverse = (float)Screen.height / Screen.width;
+        print(Screen.width + " " + Screen.height + " " + gameAspectRatio);
         print("Camera.main.aspect " + gameAspectRatio);
         print("Camera.main.aspect reverse" + gameAspectRatioReverse);
         Camera.main.aspect = gameAspectRatio;
@@ -1031,7 +1031,7 @@ public class Kivo : MonoBehaviour
     /// </summary>
     IEnumerator CreatePlayerPegTimedInOrder(int i, int inMenu)
     {
-        yield return new WaitForSeconds((float)i / 8f);
+        yield return new WaitForSeconds(i / 8f);
         PegScript.CreatePlayerPeg(i, inMenu);
     }
 
@@ -1080,17 +1080,15 @@ public class Kivo : MonoBehaviour
     /// </summary>
     Socket FindUnusedSocket() {
         //find blank, then find incorrect, else return null
-        int i = 0;
                 
-        for (i=0;i<Constants.NumberOfSockets;i++){
+        for (int i=0;i<Constants.NumberOfSockets;i++){
             if (Constants.dropSockets[i].GetComponent<Socket>().gotPeg==null&&Constants.solutionPegs[i]>0)
             {
                 print("index blank " + i);
                 return Constants.dropSockets[i].GetComponent<Socket>();
             }
         }
-        i = 0;
-        for (i = 0; i < Constants.NumberOfSockets; i++)
+        for (int i = 0; i < Constants.NumberOfSockets; i++)
         {
             // Reached only when the first pass found no empty socket with a solution above 0, so
             // testing the solution first leaves only sockets whose gotPeg is set.
@@ -1134,11 +1132,9 @@ public class Kivo : MonoBehaviour
         int numberPositionedRight = 0;
         droppedPegs.Clear();        
         Constants.verdicts.Clear();        
-        List<int> solutionPegsTemp = new List<int>();
-        solutionPegsTemp.Clear();
         // The solution is copied because the scoring stages overwrite matched entries; scoring
         // Constants.solutionPegs directly would corrupt the hidden code for later guesses.
-        solutionPegsTemp = CopyIntList(Constants.solutionPegs);
+        List<int> solutionPegsTemp = CopyIntList(Constants.solutionPegs);
         //stage 1 gather dropped pegs, putting dead pegs in all the blanks
 
         for (int i = 0; i < Constants.NumberOfSockets; i++){
@@ -1304,7 +1300,7 @@ public class Kivo : MonoBehaviour
         
         float ypos = remainder * pegSpaceY * 0.6f - pegSpaceY / 2f;
 
-        GameObject pegobj = (GameObject)Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);        
+        GameObject pegobj = Instantiate(prefab, new Vector3(0, 0, 0), Quaternion.identity);        
         // Parented to the current row's container, so this must run before numberOfGoes is
         // incremented in OverallVerdict. The 2 s delay there covers markers up to position 6.
         pegobj.transform.parent = Constants.verdictContainers[Constants.numberOfGoes].transform;        

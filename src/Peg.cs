@@ -72,7 +72,7 @@ public class Peg : MonoBehaviour
         Vector3 p1 = Constants.dropSockets[socket.index].transform.position;
         p1.z = Constants.pegClueZ;
         p1.y = p1.y - .06f;
-        GameObject o = (GameObject)Instantiate(PegCluePrefab, p1, Quaternion.identity);
+        GameObject o = Instantiate(PegCluePrefab, p1, Quaternion.identity);
         Destroy(o, 1.5f);
     }
 
@@ -225,7 +225,7 @@ public class Peg : MonoBehaviour
                 spriteNames = transportSprites2;
             }
         }
-        newPeg = (GameObject)Instantiate(basePegPrefab, pos, Quaternion.identity);
+        newPeg = Instantiate(basePegPrefab, pos, Quaternion.identity);
         if (Constants.currentPegPack == "packfreestandard")
         {
             print("cols ");
@@ -317,7 +317,7 @@ public class Peg : MonoBehaviour
             }
             Vector3 p1cover = new Vector3(i - originX, y+offset, Constants.pegZ-0.001f);
 
-            GameObject solutionPegCover = (GameObject)Instantiate(PegCoverPrefab, p1cover, Quaternion.identity);
+            GameObject solutionPegCover = Instantiate(PegCoverPrefab, p1cover, Quaternion.identity);
             solutionPegCover.transform.rotation = PegSolution.transform.rotation;
             solutionPegCover.tag = "SolutionPegCover";
             solutionPegCover.layer = Constants.DeadPegLayer;
