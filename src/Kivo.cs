@@ -813,7 +813,7 @@ public class Kivo : MonoBehaviour
 
     }
 
-    IEnumerator ShowSolutionPegs2()
+    IEnumerator ShowSolutionPegsAfterDelay()
     {
         yield return new WaitForSeconds(0.3f);
         foreach (GameObject pegObject in GameObject.FindGameObjectsWithTag("SolutionPeg"))
@@ -916,10 +916,10 @@ public class Kivo : MonoBehaviour
                     }else if (hit.transform.gameObject.layer == Constants.DeadPegLayer)
                     {
                         print("animate peg station");
-                        foreach (GameObject player in GameObject.FindGameObjectsWithTag("PlayerPeg"))
+                        foreach (GameObject playerPeg in GameObject.FindGameObjectsWithTag("PlayerPeg"))
                         {
                             float pegAnimationRandom = UnityEngine.Random.Range(0f, 0.9f);
-                            StartCoroutine(AnimatePlayerPegToPrompt(player));
+                            StartCoroutine(AnimatePlayerPegToPrompt(playerPeg));
                         }
                     }
                 }
@@ -1148,20 +1148,20 @@ public class Kivo : MonoBehaviour
             }
         }
         //stage 2 finding correct placed
-        for (int danger = 0; danger < Constants.NumberOfSockets; danger++)
+        for (int i = 0; i < Constants.NumberOfSockets; i++)
         {
-            if (CheckIfPegIsInSamePlaceInSolution(droppedPegs[danger], solutionPegsTemp[danger]))
+            if (CheckIfPegIsInSamePlaceInSolution(droppedPegs[i], solutionPegsTemp[i]))
             {
                 numberPositionedRight++;
-                if (droppedPegs[danger] != 0 && solutionPegsTemp[danger] != 0)
+                if (droppedPegs[i] != 0 && solutionPegsTemp[i] != 0)
                 {
                     Constants.verdicts.Add(true);
                     numberSameAsSolution++;
                     // Matched entries are overwritten with 99 in the guess and 98 in the copy so
                     // they can never equal each other or a real peg again, which stops one peg
                     // being counted twice in stage 3.
-                    droppedPegs[danger] = 99;
-                    solutionPegsTemp[danger] = 98;
+                    droppedPegs[i] = 99;
+                    solutionPegsTemp[i] = 98;
                 }
             }
         }    

@@ -379,21 +379,21 @@ public class PhotonInterface : MonoBehaviourPunCallbacks, IPunInstantiateMagicCa
         print(" OnEventSetWhoIsServer "+ Constants.myName+" " + Constants.isServer.ToString() );
         object[] data = (object[])photonEvent.CustomData;
 
-        string newClientName = data[0].ToString();
+        string serverName = data[0].ToString();
 
-        print(newClientName + " ");
+        print(serverName + " ");
 
         Constants.isServer = false;
-        print(newClientName + "  " + Constants.isServer.ToString());
-        if (newClientName == Constants.myName)
+        print(serverName + "  " + Constants.isServer.ToString());
+        if (serverName == Constants.myName)
         {
             Constants.isServer= true;
-            Constants.serverName = newClientName;
+            Constants.serverName = serverName;
             print("I am the server"+ Constants.serverName);
         }
         else
         {
-            print("I am NOT the server" + newClientName);
+            print("I am NOT the server" + serverName);
         }
     }
 

@@ -65,26 +65,26 @@ public class Socket : MonoBehaviour
     {
         offsetY = Constants.socketContainers[Constants.numberOfGoes].transform.position.y;
 
-        Vector3 go = new Vector3 ( i - offsetX , offsetY, Constants.socketZ);
+        Vector3 pos = new Vector3 ( i - offsetX , offsetY, Constants.socketZ);
         
 
         GameObject socket;
 
         if (Constants.currentPegPack == "packfreenumbers1" || Constants.currentPegPack == "packfreenumbers2" || Constants.currentPegPack == "packsea1" || Constants.currentPegPack == "packbugs1" || Constants.currentPegPack == "packfruit1" || Constants.currentPegPack == "packveg1" || Constants.currentPegPack == "packflowers1"|| Constants.currentPegPack == "packtransport1"|| Constants.currentPegPack == "packtransport2" || Constants.currentPegPack == "packanimals1" )
         {
-            socket = Instantiate(SocketNumbersPrefab, go, Quaternion.identity);
+            socket = Instantiate(SocketNumbersPrefab, pos, Quaternion.identity);
         }
         else if(Constants.currentPegPack == "packfreeshapes1")
         {
-            socket = Instantiate(SocketSmallPrefab, go, Quaternion.identity);
+            socket = Instantiate(SocketSmallPrefab, pos, Quaternion.identity);
         }
         else
         {   
-            socket = Instantiate(SocketPrefab, go, Quaternion.identity);
+            socket = Instantiate(SocketPrefab, pos, Quaternion.identity);
         }
         socket.tag = "Socket";
         Socket s = socket.GetComponent<Socket>();
-        s.position = go;
+        s.position = pos;
         s.index = i;
         Constants.dropSockets.Add(socket);
     }

@@ -848,14 +848,14 @@ public class Ui : MonoBehaviour {
 		Graphics.Blit(source, renderTex);
 		RenderTexture previous = RenderTexture.active;
 		RenderTexture.active = renderTex;
-		Texture2D readableText = new Texture2D(source.width, source.height);
-		readableText.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
-		readableText.Apply();
+		Texture2D readableTexture = new Texture2D(source.width, source.height);
+		readableTexture.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
+		readableTexture.Apply();
 		// The previous active render texture is restored and the temporary one released, so other
 		// rendering is untouched and no target leaks.
 		RenderTexture.active = previous;
 		RenderTexture.ReleaseTemporary(renderTex);
-		return readableText;
+		return readableTexture;
 	}
 	IEnumerator InviteFriendsToRoomAsync() {
 		yield return new WaitForEndOfFrame();
