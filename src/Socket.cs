@@ -3,9 +3,6 @@ using TMPro;
 
 public class Socket : MonoBehaviour
 {
-    //1. create some sockets
-    //2. allow pegs to be dropped close by a socket
-    //3. decide nearest socket and that will be where the peg goes
     public GameObject SocketPrefab;
     public GameObject SocketNumbersPrefab;
     public GameObject SocketSmallPrefab;
